@@ -74,6 +74,8 @@ public class MoveEarthController : MonoBehaviour
     /// </summary>
     private IEnumerator Start()
     {
+        startPos = mapParentRect.position;
+        startScale = scaleObj.transform.localScale;
         WWW data = new WWW(Application.streamingAssetsPath + "/EarthOffset.txt");
         yield return data;
 
