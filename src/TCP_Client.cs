@@ -64,7 +64,7 @@ public class TCP_Client : SingletonBase<TCP_Client>
             clientReceiveThread.IsBackground = true;
             clientReceiveThread.Start();
             // Fires once the thread starts, before the TcpClient connects. A failed connection
-            // throws on the receive thread, outside this try.
+            // is logged on the receive thread, outside this try.
             OnConnected?.Invoke();
         }
         catch (Exception e)
@@ -78,31 +78,44 @@ public class TCP_Client : SingletonBase<TCP_Client>
     /// </summary>     
     private void ListenForData()
     {
-        // Blocks the background thread until the connection is made.
-        socketConnection = new TcpClient(connectionData.IP, connectionData.PORT);
-        Byte[] bytes = new Byte[1024];
-        while (true)
+        try
         {
-            // Get a stream object for reading 				
-            if (stream == null)
+            // Blocks the background thread until the connection is made.
+            socketConnection = new TcpClient(connectionData.IP, connectionData.PORT);
+            Byte[] bytes = new Byte[1024];
+            while (true)
             {
-                stream = socketConnection.GetStream();
-            }
-
-            int length;
-            // Read incomming stream into byte arrary. 					
-            while ((length = stream.Read(bytes, 0, bytes.Length)) != 0)
-            {
-                var incommingData = new byte[length];
-                Array.Copy(bytes, 0, incommingData, 0, length);
-                // Convert byte array to string message. 						
-                string serverMessage = System.Text.Encoding.ASCII.GetString(incommingData);
-
-                lock (messageLock)
+                // Get a stream object for reading 				
+                if (stream == null)
                 {
-                    message += serverMessage + "\n";
+                    stream = socketConnection.GetStream();
                 }
+
+                int length;
+                // Read incomming stream into byte arrary. 					
+                while ((length = stream.Read(bytes, 0, bytes.Length)) != 0)
+                {
+                    var incommingData = new byte[length];
+                    Array.Copy(bytes, 0, incommingData, 0, length);
+                    // Convert byte array to string message. 						
+                    string serverMessage = System.Text.Encoding.ASCII.GetString(incommingData);
+
+                    lock (messageLock)
+                    {
+                        message += serverMessage + "\n";
+                    }
+                }
+                // Read returns 0 once the server has closed the connection.
+                break;
             }
+        }
+        catch (SocketException socketException)
+        {
+            Debug.Log("Socket exception: " + socketException);
+        }
+        catch (System.IO.IOException ioException)
+        {
+            Debug.Log("Socket exception: " + ioException);
         }
     }
 
@@ -160,6 +173,10 @@ public class TCP_Client : SingletonBase<TCP_Client>
         catch (SocketException socketException)
         {
             Debug.Log("Socket exception: " + socketException);
+        }
+        catch (System.IO.IOException ioException)
+        {
+            Debug.Log("Socket exception: " + ioException);
         }
     }
 }

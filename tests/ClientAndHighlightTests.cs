@@ -14,8 +14,6 @@ using Xunit;
 
 public class ClientTests : SceneTest
 {
-    // A closed peer would leave the client's receive thread spinning or throwing, so each stays open.
-    static readonly List<TcpClient> peers = new List<TcpClient>();
     readonly TCP_Client client;
     readonly TcpClient peer;
     bool connected;
@@ -40,7 +38,7 @@ public class ClientTests : SceneTest
 
         var accept = listener.AcceptTcpClientAsync();
         Assert.True(accept.Wait(5000));
-        peers.Add(peer = accept.Result);
+        peer = accept.Result;
         peer.ReceiveTimeout = 5000;
         listener.Stop();
     }
@@ -101,6 +99,18 @@ public class ClientTests : SceneTest
         Send("x");
 
         Assert.Equal("", Logged(() => client.SendMessageToServer("")));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ReceiveThreadEndsWhenTheServerClosesOrResets(bool reset)
+    {
+        var thread = (Thread)typeof(TCP_Client).GetField("clientReceiveThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+        // A timeout of 0 resets the connection; -1 closes it as usual.
+        peer.Client.Close(reset ? 0 : -1);
+
+        Assert.True(thread.Join(5000));
     }
 }
 
