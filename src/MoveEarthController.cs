@@ -300,8 +300,7 @@ public class MoveEarthController : MonoBehaviour
     IEnumerator MoveEarth(int index)
     {
         IsMoving = true;
-        float newOffset;
-        newOffset = points[index].newOffset;
+        float newOffset = points[index].newOffset;
 
         float time = 0f;
         float duration = GetDuration(MoveSpeed, new Vector2(lastOffset, 0), new Vector2(newOffset, 0));
@@ -357,8 +356,7 @@ public class MoveEarthController : MonoBehaviour
 
     float GetDuration(float speed, Vector2 lastOffset, Vector2 newOffset)
     {
-        var x = Vector2.Distance(lastOffset, newOffset) / speed;
-        return x;
+        return Vector2.Distance(lastOffset, newOffset) / speed;
     }
 
     /// <summary>
