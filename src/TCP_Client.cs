@@ -158,9 +158,8 @@ public class TCP_Client : SingletonBase<TCP_Client>
 
                 if (stream.CanWrite)
                 {
-                    string clientMessage = Message;
                     // Characters outside ASCII are sent as '?'.
-                    byte[] clientMessageAsByteArray = System.Text.Encoding.ASCII.GetBytes(clientMessage);
+                    byte[] clientMessageAsByteArray = System.Text.Encoding.ASCII.GetBytes(Message);
                     stream.Write(clientMessageAsByteArray, 0, clientMessageAsByteArray.Length);
                     Debug.Log("Client sent his message - should be received by server");
                 }
