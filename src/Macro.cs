@@ -34,18 +34,18 @@ public class Macro : MonoBehaviour
     /// </summary>
     public static float SmallestAxis(Vector3 v)
     {
-        var xVal = Mathf.Abs(v.x);
-        if (Mathf.Abs(v.y) < xVal)
+        var smallest = Mathf.Abs(v.x);
+        if (Mathf.Abs(v.y) < smallest)
         {
-            xVal = Mathf.Abs(v.y);
+            smallest = Mathf.Abs(v.y);
         }
 
-        if (Mathf.Abs(v.z) < xVal)
+        if (Mathf.Abs(v.z) < smallest)
         {
-            xVal = Mathf.Abs(v.z);
+            smallest = Mathf.Abs(v.z);
         }
 
-        return xVal;
+        return smallest;
     }
 
     /// <summary>
